@@ -28,7 +28,7 @@ public sealed class InMemoryGraphStore : IGraphStore
             return Result.Error<IGraphSession>(error);
 
         if (_sessions.ContainsKey(path))
-            return Result.Error<IGraphSession>(GraphErrors.Error($"Graph '{path}' already exists.", "GR_INVALID_ARGUMENT"));
+            return Result.Error<IGraphSession>(GraphErrors.Error($"Graph '{path}' already exists.", GraphErrors.InvalidArgument));
 
         var created = new InMemoryGraphSession(path);
         try
@@ -58,7 +58,7 @@ public sealed class InMemoryGraphStore : IGraphStore
             // TryAdd repeats the earlier ContainsKey check because a concurrent Create can add the
             // path between the two; the loser gets the same duplicate error.
             if (!_sessions.TryAdd(path, created))
-                return Result.Error<IGraphSession>(GraphErrors.Error($"Graph '{path}' already exists.", "GR_INVALID_ARGUMENT"));
+                return Result.Error<IGraphSession>(GraphErrors.Error($"Graph '{path}' already exists.", GraphErrors.InvalidArgument));
 
             var result = created;
             // Clearing the local hands ownership to the store, so the finally block disposes the
@@ -81,7 +81,7 @@ public sealed class InMemoryGraphStore : IGraphStore
             return Result.Error<IGraphSession>(error);
 
         if (!_sessions.TryGetValue(path, out var session))
-            return Result.Error<IGraphSession>(GraphErrors.Error($"Graph '{path}' was not found.", "GR_NOT_FOUND"));
+            return Result.Error<IGraphSession>(GraphErrors.Error($"Graph '{path}' was not found.", GraphErrors.NotFound));
 
         // Every Open of a path returns the same shared session instance.
         return Result.Success<IGraphSession>(session);
@@ -99,7 +99,7 @@ public sealed class InMemoryGraphStore : IGraphStore
     private static Result<string> RequirePath(string databaseFilePath)
     {
         if (string.IsNullOrWhiteSpace(databaseFilePath))
-            return Result.Error<string>(GraphErrors.Error("Database path is required.", "GR_INVALID_ARGUMENT"));
+            return Result.Error<string>(GraphErrors.Error("Database path is required.", GraphErrors.InvalidArgument));
 
         return Result.Success(databaseFilePath.Trim());
     }
