@@ -61,5 +61,5 @@ public interface IGraphSession : IDisposable
     Result<GraphVertexPage> ListVerticesByLabel(
         string labelName,
         int skip = 0,
-        int limit = 25);
+        int limit = GraphPaging.DefaultLimit);
 }

@@ -207,7 +207,7 @@ internal sealed class InMemoryGraphSession : IGraphSession
         }
     }
 
-    public Result<GraphVertexPage> ListVerticesByLabel(string labelName, int skip = 0, int limit = 25)
+    public Result<GraphVertexPage> ListVerticesByLabel(string labelName, int skip = 0, int limit = GraphPaging.DefaultLimit)
     {
         var named = RequireName(labelName, "label");
         if (!named.IsSuccess(out var label, out var error)) return Result.Error<GraphVertexPage>(error);
