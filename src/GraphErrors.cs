@@ -1,9 +1,8 @@
-using Velreza.Result;
 using Velreza.Result.Errors;
 
 namespace Velreza.Graph;
 
-/// <summary>Graph error-code constants + lifted factories, namespaced under Velreza.Graph.</summary>
+/// <summary>Graph error-code constants and factories for the errors that carry them.</summary>
 public static class GraphErrors
 {
     /// <summary>

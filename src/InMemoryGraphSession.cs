@@ -7,7 +7,7 @@ namespace Velreza.Graph;
 using Result = Velreza.Result.Result;
 
 /// <summary>
-/// The in-memory backend — a real data structure exposed as <see cref="IGraphSession"/>. Thread-safe via a per-session lock.
+/// The in-memory backend behind <see cref="IGraphSession"/>. Thread-safe via a per-session lock.
 /// Vertices are referenced by <c>ulong</c> ids; each mutation returns the next transaction number.
 /// </summary>
 internal sealed class InMemoryGraphSession : IGraphSession
