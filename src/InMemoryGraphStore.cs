@@ -64,7 +64,7 @@ public sealed class InMemoryGraphStore : IGraphStore
             // Clearing the local hands ownership to the store, so the finally block disposes the
             // session only when Create returns early: a seed registration failed, or another
             // caller added the same path first.
-            created = null!;
+            created = null;
             return Result.Success<IGraphSession>(result);
         }
         finally
